@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Xml;
 using System.Runtime.CompilerServices;
 
@@ -13,7 +15,10 @@ namespace TimeSync
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public MyConfig(string strFileName)
-		{ }
+		{
+			FileName = strFileName;
+			Open();
+		}
 
 		/// <summary>
 		/// 指定存取的文件路径。
@@ -23,11 +28,14 @@ namespace TimeSync
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return null;
+				return _FileName;
 			}
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
-			{ }
+			{
+				// A service does not start in its own folder, so a relative name is taken from the program's.
+				_FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, value);
+			}
 		}
 
 		/// <summary>
@@ -37,7 +45,17 @@ namespace TimeSync
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public bool Open()
 		{
-			return true;
+			_xmlDocument = new XmlDocument();
+			try
+			{
+				_xmlDocument.Load(_FileName);
+				return true;
+			}
+			catch (Exception e) when (e is IOException || e is XmlException)
+			{
+				_xmlDocument = new XmlDocument();
+				return false;
+			}
 		}
 
 		/// <summary>
@@ -45,7 +63,9 @@ namespace TimeSync
 		/// </summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Save()
-		{ }
+		{
+			_xmlDocument.Save(_FileName);
+		}
 
 		/// <summary>
 		/// 获得某一个元素的内容。
@@ -57,7 +77,8 @@ namespace TimeSync
 		{
 			// WindowsService reads "notexist" as an absent element and otherwise parses the value
 			// as whole minutes, so Time must hold digits only.
-			return null;
+			XmlElement element = _xmlDocument.DocumentElement?[strName];
+			return element == null ? "notexist" : element.InnerText;
 		}
 
 		/// <summary>
@@ -67,6 +88,10 @@ namespace TimeSync
 		/// <param name="strValue">值</param>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void Set(string strName, string strValue)
-		{ }
+		{
+			XmlElement root = _xmlDocument.DocumentElement ?? (XmlElement)_xmlDocument.AppendChild(_xmlDocument.CreateElement("Config"));
+			XmlElement element = root[strName] ?? (XmlElement)root.AppendChild(_xmlDocument.CreateElement(strName));
+			element.InnerText = strValue;
+		}
 	}
 }
