@@ -19,8 +19,6 @@ namespace TimeSync
 		readonly string TimeServer4;
 		readonly string TimeServer5;
 
-		NTPClient UpdateTime;
-
 		/// <summary>
 		/// Static so Main can set the interval before any service instance exists. Each constructor
 		/// adds its own Elapsed handler.
@@ -134,12 +132,15 @@ namespace TimeSync
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void OnPause()
 		{
+			tmrUpdateTime.Enabled = false;
 			base.OnPause();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		protected override void OnContinue()
 		{
+			// As in Main: the timer runs again only when the Time setting is present.
+			tmrUpdateTime.Enabled = config.Get("Time") != "notexist";
 			base.OnContinue();
 		}
 
@@ -187,7 +188,9 @@ namespace TimeSync
 		private void RunUpdateTime()
 		{
 			// Servers are tried in order 1 to 5, each failure moving to the next. If all five fail
-			// the error is dropped and the next tick tries again.
+			// the error is dropped and the next tick tries again. The client is local, as the start
+			// thread and a timer tick may run at once.
+			NTPClient UpdateTime;
 			try
 			{
 				UpdateTime = new NTPClient(TimeServer1);
