@@ -83,8 +83,8 @@ namespace TimeSync
 				{
 					case "Console":
 						Console.WriteLine("Console");
-						WindowsService aaaa = new WindowsService();
-						aaaa.OnStart(null);
+						WindowsService service = new WindowsService();
+						service.OnStart(null);
 						Console.ReadLine();
 						break;
 				}
