@@ -118,8 +118,8 @@ namespace TimeSync
 
 			// The first sync runs on its own thread so OnStart returns to the service controller
 			// without waiting on the network.
-			Thread StarThread = new Thread(new ThreadStart(j));
-			StarThread.Start();
+			Thread StartThread = new Thread(new ThreadStart(UpdateTimeAtStart));
+			StartThread.Start();
 
 		}
 
@@ -234,7 +234,7 @@ namespace TimeSync
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
-		private void j()
+		private void UpdateTimeAtStart()
 		{
 			RunUpdateTime();
 		}
